@@ -1,0 +1,4 @@
+namespace BELMEZA.NorriLor.Base
+{
+	public delegate void UpdateFileConfigEventHandler();
+}
