@@ -6,8 +6,17 @@ using System.Collections.Generic;
 
 namespace BELMEZA.NorriLor.Engine
 {
+    /// <summary>
+    /// Raised when an activity upload finishes; the arguments describe the activity.
+    /// </summary>
     public delegate void ActivityUploadFinishedEventHandler(object sender, ActivityUploaderEventArgs e);
+    /// <summary>
+    /// Raised as an activity upload makes progress.
+    /// </summary>
     public delegate void ActivityUploadProgressEventHandler(object sender, ActivityUploaderEventArgs e);
+    /// <summary>
+    /// Reports upload progress for a single file.
+    /// </summary>
     public delegate void UploadProgressEventHandler(object sender, UploadProgressEventArgs e);
     public class ActivityUploader : IDisposable
     {
@@ -256,7 +265,7 @@ namespace BELMEZA.NorriLor.Engine
                     {
                         if (item.local == (int)LocalItemState.Uploaded)
                             continue;
-                        if (item.type == (int)ActivityItemType.VIDEO || item.type == (int)ActivityItemType.PICTURE || item.type == (int)ActivityItemType.AUDIO)
+                        if (item.type == (int)ActivityItemType.Video || item.type == (int)ActivityItemType.Image || item.type == (int)ActivityItemType.Audio)
                             item.local = (int)LocalItemState.Waiting;
                         else
                             item.local = (int)LocalItemState.Uploaded;

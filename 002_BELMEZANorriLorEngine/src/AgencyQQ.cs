@@ -48,7 +48,7 @@ namespace BELMEZA.NorriLor.Engine
                 return false;
             }
             string fs = str.Substring(st, ed - st + 1);
-            OpenID openid = Base.Json.FromJson<OpenID>(fs);
+            OpenID openid = BELMEZA.NorriLor.Base.Json.FromJson<OpenID>(fs);
             // Both ids are required; the user info request needs the app id and the open id.
             if (openid == null || string.IsNullOrEmpty(openid.client_id) || string.IsNullOrEmpty(openid.openid))
             {
@@ -79,7 +79,7 @@ namespace BELMEZA.NorriLor.Engine
 
         public QQUserInfo ParseUserInfo(string str)
         {
-            return Base.Json.FromJson<QQUserInfo>(str);
+            return BELMEZA.NorriLor.Base.Json.FromJson<QQUserInfo>(str);
         }
     }
 

@@ -482,7 +482,7 @@ namespace BELMEZA.NorriLor.Engine
             System.Threading.Monitor.Enter(_stateLock);
             try
             {
-                if (null == _backupInfo || _backupInfo.relative != BackupState.Processing)
+                if (null == _backupInfo || _backupInfo.relative != BackupState.DbSyncing)
                     return;
                 // Only the response to the most recent request is accepted. Stale or repeated
                 // responses, and any response after the ID has been reset to 0, are ignored.
@@ -494,7 +494,7 @@ namespace BELMEZA.NorriLor.Engine
                 if (result.code != 0 || res == null || _dbBaby == null)
                 {
                     Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup relative:" + result.ToString());
-                    _backupInfo.relative = BackupState.Failed;
+                    _backupInfo.relative = BackupState.DbError;
                     return;
                 }
 
@@ -509,7 +509,7 @@ namespace BELMEZA.NorriLor.Engine
                     }
                 }
 
-                _backupInfo.relative = BackupState.Finished;
+                _backupInfo.relative = BackupState.DbFinished;
                 _baseProgress++;
                 SendBackupEvent();
             }
@@ -533,7 +533,7 @@ namespace BELMEZA.NorriLor.Engine
             System.Threading.Monitor.Enter(_stateLock);
             try
             {
-                if (null == _backupInfo || _backupInfo.vaccine != BackupState.Processing)
+                if (null == _backupInfo || _backupInfo.vaccine != BackupState.DbSyncing)
                     return;
                 int requestID = GetInt32(cmdParams, "requestID", 0);
                 if (requestID != _vaccineRequestID || _vaccineRequestID == 0)
@@ -543,7 +543,7 @@ namespace BELMEZA.NorriLor.Engine
                 if (result.code != 0 || res == null || _dbBaby == null)
                 {
                     Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup vaccine:" + result.ToString());
-                    _backupInfo.vaccine = BackupState.Failed;
+                    _backupInfo.vaccine = BackupState.DbError;
                     return;
                 }
 
@@ -559,9 +559,9 @@ namespace BELMEZA.NorriLor.Engine
                 }
 
                 // Vaccine and growth have no files to fetch, so they go straight to
-                // FinishedWithDownload. Relatives and activities stop at Finished until their
+                // Finished. Relatives and activities stop at DbFinished until their
                 // files are downloaded.
-                _backupInfo.vaccine = BackupState.FinishedWithDownload;
+                _backupInfo.vaccine = BackupState.Finished;
                 _baseProgress++;
                 SendBackupEvent();
             }
@@ -588,7 +588,7 @@ namespace BELMEZA.NorriLor.Engine
             System.Threading.Monitor.Enter(_stateLock);
             try
             {
-                if (null == _backupInfo || _backupInfo.growth != BackupState.Processing)
+                if (null == _backupInfo || _backupInfo.growth != BackupState.DbSyncing)
                     return;
                 int requestID = GetInt32(cmdParams, "requestID", 0);
                 if (requestID != _growthRequestID || _growthRequestID == 0)
@@ -601,7 +601,7 @@ namespace BELMEZA.NorriLor.Engine
                 {
                     Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup growth:" + result.ToString());
                     _growthRequestID = 0;
-                    _backupInfo.growth = BackupState.Failed;
+                    _backupInfo.growth = BackupState.DbError;
                     return;
                 }
 
@@ -637,7 +637,7 @@ namespace BELMEZA.NorriLor.Engine
                     else
                     {
                         _growthRequestID = 0;
-                        _backupInfo.growth = BackupState.FinishedWithDownload;
+                        _backupInfo.growth = BackupState.Finished;
                         _baseProgress++;
                         SendBackupEvent();
                     }
@@ -645,7 +645,7 @@ namespace BELMEZA.NorriLor.Engine
                 else
                 {
                     _growthRequestID = 0;
-                    _backupInfo.growth = BackupState.FinishedWithDownload;
+                    _backupInfo.growth = BackupState.Finished;
                     _baseProgress++;
                     SendBackupEvent();
                 }
@@ -891,7 +891,7 @@ namespace BELMEZA.NorriLor.Engine
             System.Threading.Monitor.Enter(_stateLock);
             try
             {
-                if (null == _backupInfo || _backupInfo.activity != BackupState.Processing)
+                if (null == _backupInfo || _backupInfo.activity != BackupState.DbSyncing)
                     return;
                 int requestID = GetInt32(cmdParams, "requestID", 0);
                 if (requestID != _activityRequestID || _activityRequestID == 0)
@@ -901,7 +901,7 @@ namespace BELMEZA.NorriLor.Engine
                 {
                     Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup activity: " + result.ToString() + " count=" + count);
                     _activityRequestID = 0;
-                    _backupInfo.activity = BackupState.Failed;
+                    _backupInfo.activity = BackupState.DbError;
                     return;
                 }
 
@@ -972,7 +972,7 @@ namespace BELMEZA.NorriLor.Engine
                         else
                         {
                             _activityRequestID = 0;
-                            _backupInfo.activity = BackupState.Finished;
+                            _backupInfo.activity = BackupState.DbFinished;
                             _baseProgress++;
                             SendBackupEvent();
                         }
@@ -980,7 +980,7 @@ namespace BELMEZA.NorriLor.Engine
                     else
                     {
                         _activityRequestID = 0;
-                        _backupInfo.activity = BackupState.Finished;
+                        _backupInfo.activity = BackupState.DbFinished;
                         _baseProgress++;
                         SendBackupEvent();
                     }
@@ -995,7 +995,7 @@ namespace BELMEZA.NorriLor.Engine
                             _updateTime = tActivity.updateTime.Value;
                     }
                     _activityRequestID = 0;
-                    _backupInfo.activity = BackupState.Finished;
+                    _backupInfo.activity = BackupState.DbFinished;
                     _baseProgress++;
                     SendBackupEvent();
                 }
@@ -1071,12 +1071,12 @@ namespace BELMEZA.NorriLor.Engine
         private bool IsCompleted()
         {
             // All four sections and both images must be fully downloaded before the book is built.
-            if (_backupInfo.activity == BackupState.FinishedWithDownload
-                && _backupInfo.relative == BackupState.FinishedWithDownload
-                && _backupInfo.growth == BackupState.FinishedWithDownload
-                && _backupInfo.vaccine == BackupState.FinishedWithDownload
-                && _stateAvatar == BackupState.FinishedWithDownload
-                && _stateCover == BackupState.FinishedWithDownload)
+            if (_backupInfo.activity == BackupState.Finished
+                && _backupInfo.relative == BackupState.Finished
+                && _backupInfo.growth == BackupState.Finished
+                && _backupInfo.vaccine == BackupState.Finished
+                && _stateAvatar == BackupState.Finished
+                && _stateCover == BackupState.Finished)
             {
                 return true;
             }
@@ -1086,15 +1086,15 @@ namespace BELMEZA.NorriLor.Engine
 
         private bool IsFailed()
         {
-            if (_backupInfo.activity == BackupState.Canceled
-                || _backupInfo.activity == BackupState.Failed
-                || _backupInfo.relative == BackupState.Failed
-                || _backupInfo.growth == BackupState.Canceled
-                || _backupInfo.growth == BackupState.Failed
-                || _backupInfo.vaccine == BackupState.Canceled
-                || _backupInfo.vaccine == BackupState.Failed
-                || _stateAvatar == BackupState.Canceled
-                || _stateCover == BackupState.Canceled)
+            if (_backupInfo.activity == BackupState.DataError
+                || _backupInfo.activity == BackupState.DbError
+                || _backupInfo.relative == BackupState.DbError
+                || _backupInfo.growth == BackupState.DataError
+                || _backupInfo.growth == BackupState.DbError
+                || _backupInfo.vaccine == BackupState.DataError
+                || _backupInfo.vaccine == BackupState.DbError
+                || _stateAvatar == BackupState.DataError
+                || _stateCover == BackupState.DataError)
             {
                 return true;
             }
@@ -1104,10 +1104,10 @@ namespace BELMEZA.NorriLor.Engine
 
         private bool IsSyncingDatabase()
         {
-            if (_backupInfo.activity == BackupState.Processing
-                || _backupInfo.relative == BackupState.Processing
-                || _backupInfo.growth == BackupState.Processing
-                || _backupInfo.vaccine == BackupState.Processing)
+            if (_backupInfo.activity == BackupState.DbSyncing
+                || _backupInfo.relative == BackupState.DbSyncing
+                || _backupInfo.growth == BackupState.DbSyncing
+                || _backupInfo.vaccine == BackupState.DbSyncing)
             {
                 return true;
             }
@@ -1118,30 +1118,30 @@ namespace BELMEZA.NorriLor.Engine
         private bool syncDatabase()
         {
             bool requested = false;
-            // Only sections still in NoBackup are requested. Each one moves to Processing at once,
+            // Only sections still in Wait are requested. Each one moves to DbSyncing at once,
             // so the next pass does not send it again.
-            if (_backupInfo.vaccine == BackupState.NoBackup)
+            if (_backupInfo.vaccine == BackupState.Wait)
             {
                 BackupVaccine();
                 requested = true;
-                _backupInfo.vaccine = BackupState.Processing;
+                _backupInfo.vaccine = BackupState.DbSyncing;
             }
 
-            if (_backupInfo.growth == BackupState.NoBackup)
+            if (_backupInfo.growth == BackupState.Wait)
             {
                 BackupGrowth(0, MaxGrowthCount);
                 requested = true;
-                _backupInfo.growth = BackupState.Processing;
+                _backupInfo.growth = BackupState.DbSyncing;
             }
 
-            if (_backupInfo.relative == BackupState.NoBackup)
+            if (_backupInfo.relative == BackupState.Wait)
             {
                 BackupRelative();
                 requested = true;
-                _backupInfo.relative = BackupState.Processing;
+                _backupInfo.relative = BackupState.DbSyncing;
             }
 
-            if (_backupInfo.activity == BackupState.NoBackup)
+            if (_backupInfo.activity == BackupState.Wait)
             {
                 // The activity fetch starts from the saved updateTime, or else from the newest
                 // updateTime already in the local table. With neither, it starts at 0, which is a
@@ -1171,7 +1171,7 @@ namespace BELMEZA.NorriLor.Engine
                 start = (_startTime > 0) ? _startTime : start;
                 BackupActivity(start, MaxActiCount);
                 requested = true;
-                _backupInfo.activity = BackupState.Processing;
+                _backupInfo.activity = BackupState.DbSyncing;
             }
 
             return requested;
@@ -1228,7 +1228,7 @@ namespace BELMEZA.NorriLor.Engine
                         else
                         {
                             Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup relative:" + e.Result);
-                            _backupInfo.relative = BackupState.Canceled;
+                            _backupInfo.relative = BackupState.DataError;
                         }
                     }
                 }
@@ -1251,17 +1251,17 @@ namespace BELMEZA.NorriLor.Engine
                         else
                         {
                             Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup activities:" + e.Result);
-                            _backupInfo.activity = BackupState.Canceled;
+                            _backupInfo.activity = BackupState.DataError;
                         }
                     }
                 }
                 else if (KeyAvatarPrefix.Equals(keys[0]))
                 {
                     if (ErrorCode.IsOK(e.Result) || e.Result == 101)
-                        _stateAvatar = BackupState.FinishedWithDownload;
+                        _stateAvatar = BackupState.Finished;
                     else
                     {
-                        _stateAvatar = BackupState.Canceled;
+                        _stateAvatar = BackupState.DataError;
                         Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup avatar:" + e.Result);
                     }
                     SendBackupEvent();
@@ -1269,10 +1269,10 @@ namespace BELMEZA.NorriLor.Engine
                 else if (KeyCoverPrefix.Equals(keys[0]))
                 {
                     if (ErrorCode.IsOK(e.Result) || e.Result == 101)
-                        _stateCover = BackupState.FinishedWithDownload;
+                        _stateCover = BackupState.Finished;
                     else
                     {
-                        _stateCover = BackupState.Canceled;
+                        _stateCover = BackupState.DataError;
                         Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup cover:" + e.Result);
                     }
                     SendBackupEvent();
@@ -1437,12 +1437,12 @@ namespace BELMEZA.NorriLor.Engine
             if (!DownloadFiles(savePath, keyPrefix, avatar, ".avatar"))
             {
                 // No avatar data or an existing file both count as done. If the download cap
-                // blocked the call, the state stays NoBackup and is retried in a later pass.
-                _stateAvatar = BackupState.FinishedWithDownload;
+                // blocked the call, the state stays Wait and is retried in a later pass.
+                _stateAvatar = BackupState.Finished;
                 return;
             }
 
-            _stateAvatar = BackupState.Downloading;
+            _stateAvatar = BackupState.DataSyncing;
         }
 
         private void DownloadCover()
@@ -1454,16 +1454,16 @@ namespace BELMEZA.NorriLor.Engine
             string savePath = Path.Combine(_dataPath, FolderThumbnail);
             if (!DownloadFiles(savePath, keyPrefix, _babyData.cover, ".cover"))
             {
-                _stateCover = BackupState.FinishedWithDownload;
+                _stateCover = BackupState.Finished;
                 return;
             }
 
-            _stateCover = BackupState.Downloading;
+            _stateCover = BackupState.DataSyncing;
         }
 
         private void checkRelativesDownloadFinished()
         {
-            if (null == _backupInfo || _backupInfo.relative != BackupState.Downloading)
+            if (null == _backupInfo || _backupInfo.relative != BackupState.DataSyncing)
                 return;
 
             bool finished = true;
@@ -1475,7 +1475,7 @@ namespace BELMEZA.NorriLor.Engine
 
             if (finished)
             {
-                _backupInfo.relative = BackupState.FinishedWithDownload;
+                _backupInfo.relative = BackupState.Finished;
                 // Setting finished to waiting makes the relative share of the progress complete,
                 // even if some counter updates were skipped.
                 _finishRelativeNum = _waitRelativeNum;
@@ -1520,7 +1520,7 @@ namespace BELMEZA.NorriLor.Engine
                     }
                 }
 
-                _backupInfo.relative = BackupState.Downloading;
+                _backupInfo.relative = BackupState.DataSyncing;
                 _waitRelativeNum = (_rawRelatives != null) ? _rawRelatives.Count : 0;
                 _finishRelativeNum = 0;
                 checkRelativesDownloadFinished();
@@ -1572,7 +1572,7 @@ namespace BELMEZA.NorriLor.Engine
 
         private void checkActivitiesDownloadFinished()
         {
-            if (null == _backupInfo || _backupInfo.activity != BackupState.Downloading)
+            if (null == _backupInfo || _backupInfo.activity != BackupState.DataSyncing)
                 return;
 
             bool finished = true;
@@ -1584,7 +1584,7 @@ namespace BELMEZA.NorriLor.Engine
 
             if (finished)
             {
-                _backupInfo.activity = BackupState.FinishedWithDownload;
+                _backupInfo.activity = BackupState.Finished;
                 _finishActivityNum = _waitActivityNum;
             }
             SendBackupEvent();
@@ -1648,7 +1648,7 @@ namespace BELMEZA.NorriLor.Engine
                     }
                 }
 
-                _backupInfo.activity = BackupState.Downloading;
+                _backupInfo.activity = BackupState.DataSyncing;
                 _waitActivityNum = (_rawActivities != null) ? _rawActivities.Count : 0;
                 _finishActivityNum = 0;
                 checkActivitiesDownloadFinished();
@@ -1794,7 +1794,7 @@ namespace BELMEZA.NorriLor.Engine
             {
                 int oldProgress = _backupProgress;
                 _backupProgress = _baseProgress;
-                if (_stateAvatar == BackupState.FinishedWithDownload && _stateCover == BackupState.FinishedWithDownload)
+                if (_stateAvatar == BackupState.Finished && _stateCover == BackupState.Finished)
                     _backupProgress++;
 
                 int count = _waitActivityNum + _waitRelativeNum;
@@ -2084,8 +2084,8 @@ namespace BELMEZA.NorriLor.Engine
             _rawRelatives = null;
             _downloadingRelatives = null;
 
-            _stateAvatar = BackupState.NoBackup;
-            _stateCover = BackupState.NoBackup;
+            _stateAvatar = BackupState.Wait;
+            _stateCover = BackupState.Wait;
             try
             {
                 _backupInfo = backupStates.GetBackupInfo();
@@ -2101,15 +2101,15 @@ namespace BELMEZA.NorriLor.Engine
                     backupStates.UpdateBackupInfo(_backupInfo);
                 }
 
-                // Sections already at Finished or beyond count toward _baseProgress. This relies
-                // on FinishedWithDownload being ordered after Finished in BackupState.
-                if (_backupInfo.activity >= BackupState.Finished)
+                // Sections already at DbFinished or beyond count toward _baseProgress. This relies
+                // on Finished being ordered after DbFinished in BackupState.
+                if (_backupInfo.activity >= BackupState.DbFinished)
                     _baseProgress++;
-                if (_backupInfo.relative >= BackupState.Finished)
+                if (_backupInfo.relative >= BackupState.DbFinished)
                     _baseProgress++;
-                if (_backupInfo.growth >= BackupState.Finished)
+                if (_backupInfo.growth >= BackupState.DbFinished)
                     _baseProgress++;
-                if (_backupInfo.vaccine >= BackupState.Finished)
+                if (_backupInfo.vaccine >= BackupState.DbFinished)
                     _baseProgress++;
 
                 _backupInfo.retryNum = 0;
@@ -2177,9 +2177,9 @@ namespace BELMEZA.NorriLor.Engine
                             continue;
                         }
 
-                        if (_stateAvatar == BackupState.NoBackup)
+                        if (_stateAvatar == BackupState.Wait)
                             DownloadAvatar();
-                        if (_stateCover == BackupState.NoBackup)
+                        if (_stateCover == BackupState.Wait)
                             DownloadCover();
                         DownloadDataForRelatives();
                         DownloadDataForActivities();

@@ -7,7 +7,13 @@ using System.Xml;
 
 namespace BELMEZA.NorriLor.Engine
 {
+    /// <summary>
+    /// Raised when a file download finishes.
+    /// </summary>
     public delegate void DownloadFinishedEventHandler(object sender, FileDownloaderEventArgs e);
+    /// <summary>
+    /// Raised as a file download makes progress.
+    /// </summary>
     public delegate void DownloadProgressEventHandler(object sender, FileDownloaderEventArgs e);
 
     public class FileDownloader

@@ -11,8 +11,12 @@ namespace BELMEZA.NorriLor.Engine
 {
     /// <summary>
     /// The FileUploader delegate for each event handler.
+    /// Raised when a cached file's upload finishes.
     /// </summary>
     public delegate void FileUploadFinishedEventHandler(object sender, FileUploaderEventArgs e);
+    /// <summary>
+    /// Raised as a cached file's upload makes progress.
+    /// </summary>
     public delegate void FileUploadProgressEventHandler(object sender, FileUploaderEventArgs e);
 
     /// <summary>

@@ -33,6 +33,26 @@ namespace BELMEZA.NorriLor.Base
         }
 
         /// <summary>
+        /// Converts a UTF-8 JSON string to a .NET object; a string that does not parse is written
+        /// with the error to the log file at logPath, and null is returned.
+        /// </summary>
+        public static object FromJson(string logPath, string jsonString, Type t)
+        {
+            try
+            {
+                using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(jsonString)))
+                {
+                    return new DataContractJsonSerializer(t).ReadObject(ms);
+                }
+            }
+            catch (Exception e)
+            {
+                File.AppendAllText(logPath, DateTime.Now + "\t" + t + ": " + e.Message + " " + jsonString + "\n");
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Converts a JSON encoded string to a .NET object.
         /// </summary>
         /// <typeparam name="T">The type of the object returned.</typeparam>

@@ -146,7 +146,7 @@ namespace app
                 }
                 catch (Exception ex)
                 {
-                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.WARNING, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
+                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.Warning, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
 
                     Console.WriteLine("{0} Exception caught.", ex);
                 }
@@ -170,7 +170,7 @@ namespace app
                 }
                 catch (Exception ex)
                 {
-                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.WARNING, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
+                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.Warning, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
 
                     Console.WriteLine("{0} Exception caught.", ex);
                 }
@@ -190,7 +190,7 @@ namespace app
             }
             catch (Exception ex)
             {
-                BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.WARNING, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
+                BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.Warning, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
 
                 Console.WriteLine("{0} Exception caught.", ex);
             }
@@ -206,7 +206,7 @@ namespace app
                 }
                 catch (Exception ex)
                 {
-                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.WARNING, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
+                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.Warning, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
 
                     Console.WriteLine("{0} Exception caught.", ex);
                 }
@@ -247,7 +247,7 @@ namespace app
                 }
                 catch (Exception ex)
                 {
-                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.WARNING, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
+                    BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.Warning, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);
 
                     Console.WriteLine("{0} Exception caught.", ex);
                     folderCreated = false;

@@ -51,7 +51,7 @@ namespace app {
             try {
                 this.pic_cover.Image = ImageUtil.ResizeToFitOut(app.Properties.Resources.t_cover_1, this.pic_cover.Size);
             } catch (Exception e) {
-                Engine.Instance.Log(MsgType.ERROR, Engine.GetLogInfo(), e);
+                Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), e);
                 Console.WriteLine("{0} Exception caught.", e);
             }
             Engine engine = Engine.Instance;
@@ -202,7 +202,7 @@ namespace app {
                 // is not left red.
                 this.labelBackup.ForeColor = _clrLabelBackup;
             }
-            if (baby.State == BabyBackupState.FAILED) {
+            if (baby.State == BabyBackupState.Failed) {
                 this.labelBackup.Text = app.Properties.Resources.backup_failed;
                 return;
             }
@@ -319,13 +319,13 @@ namespace app {
                     // failure is caught too, so image stays null and the default cover is used.
                     tmpImage = Image.FromFile(e.Filename);
                 } catch (Exception tmpE) {
-                    Engine.Instance.Log(MsgType.ERROR, Engine.GetLogInfo(), tmpE);
+                    Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), tmpE);
                     Console.WriteLine("{0} Exception caught.", tmpE);
                 }
                 try {
                     image = ImageUtil.ResizeToFitOut(tmpImage, this.pic_cover.Size);
                 } catch (Exception tmpE) {
-                    Engine.Instance.Log(MsgType.ERROR, Engine.GetLogInfo(), tmpE);
+                    Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), tmpE);
                     Console.WriteLine("{0} Exception caught.", tmpE);
                 }
             }
@@ -347,7 +347,7 @@ namespace app {
                 try {
                     image = ImageUtil.ResizeToFitOut(source, this.pic_cover.Size);
                 } catch (Exception tmpE) {
-                    Engine.Instance.Log(MsgType.ERROR, Engine.GetLogInfo(), tmpE);
+                    Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), tmpE);
                     Console.WriteLine("{0} Exception caught.", tmpE);
                 }
             }
@@ -521,7 +521,7 @@ namespace app {
             BabyBackupState state = baby.State;
             // While the backup is running, only the bar and the text are refreshed. Any other
             // state redraws the whole section and re-checks whether Preview is allowed.
-            if (state == BabyBackupState.RUNNING) {
+            if (state == BabyBackupState.Backuping) {
                 this.progressBarBackup.Value = progress;
                 string strProgress;
                 if (baby.BackupData) {
@@ -630,7 +630,7 @@ namespace app {
                         engine.SetBackupFolder(bid, folder);
                         oldFolder = folder;
                     } catch (Exception ec) {
-                        Engine.Instance.Log(MsgType.ERROR, Engine.GetLogInfo(), ec);
+                        Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), ec);
                         Console.WriteLine("{0} Exception caught.", ec);
                     }
                 }
@@ -642,7 +642,7 @@ namespace app {
                 try {
                     Directory.CreateDirectory(backupFolder);
                 } catch (Exception ec) {
-                    Engine.Instance.Log(MsgType.ERROR, Engine.GetLogInfo(), ec);
+                    Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), ec);
                     Console.WriteLine("{0} Exception caught.", ec);
                 }
                 // CreateDirectory errors are only logged. Checking for the folder again decides
