@@ -17,9 +17,9 @@ namespace BELMEZA.NorriLor.Engine
         public const long InvalidID = 0;
 
         // 和系统相关的常量
-        public const string RegistryRunKey = "QinBaoBao";
+        public const string RegistryRunKey = "SelneNia";
 
-        public const string AppDataFolder = "QinBaoBao";
+        public const string AppDataFolder = "SelneNia";
         public const string APP_KEY_D = "YOUR_APP_KEY_D";
         public const string APP_SECRET_D = "YOUR_APP_SECRET_D";
         public const string APP_KEY_R = "YOUR_APP_KEY_R"; //以前的

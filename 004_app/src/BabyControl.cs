@@ -358,7 +358,7 @@ namespace app
                     {
                         // Load errors are logged and swallowed so that a bad file only falls back
                         // to the default avatar.
-                        Engine.Engine.Instance.Log(MsgType.Error, Engine.Engine.GetLogInfo(), ex);
+                        Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), ex);
                         Console.WriteLine("{0} Exception caught.", ex);
                     }
                 }

@@ -302,6 +302,7 @@ namespace app
             return null;
         }
 
+        public delegate void DownloadDone(long babyID, int result, string filename);
         private void AvatarDownloadDone(long babyID, int result, string filename)
         {
 

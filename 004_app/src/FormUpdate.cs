@@ -588,7 +588,7 @@ namespace app
 			string cmd = e1.Command;
 			if (cmd != null && cmd.Equals("/auth"))
 			{
-				BeginInvoke(new RequestDone(AuthDone), e1.Result);
+				BeginInvoke(new RequestDone(AuthDone), e1.Result.code);
 			}
 		}
 		private void btnOK_Click(object sender, EventArgs e)

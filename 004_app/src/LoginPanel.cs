@@ -344,6 +344,13 @@ namespace app
 		//亲宝宝登录
 		private void loginPanel_Login(object sender, EventArgs e)
 		{
+			// The account dialog signs in with the name and password typed there.
+			FormLogin form = sender as FormLogin;
+			if (form != null)
+			{
+				this.mAccount = form.UserName;
+				this.mPassword = form.Password;
+			}
 			//回调
 			if (this._engine.IsAuth())
 			{
