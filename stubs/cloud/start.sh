@@ -26,8 +26,9 @@ cert-sync --quiet --user "$CERTS/ca.crt"
 
 mkdir -p /tmp/cloud-store
 mcs -nologo -out:/tmp/cloud-store/ValviNoSetup.exe setup.cs
-pkill -f "cloud/server.py" && sleep 1 || true
+if [ -f /tmp/cloud-stand-in.pid ] && kill "$(cat /tmp/cloud-stand-in.pid)" 2>/dev/null; then sleep 1; fi
 nohup /usr/bin/python3 server.py "$CERTS/server.crt" "$CERTS/server.key" "$PORT" > /tmp/cloud-stand-in.log 2>&1 &
+echo $! > /tmp/cloud-stand-in.pid
 for i in $(seq 50); do
     if (echo > /dev/tcp/127.0.0.1/$PORT) 2>/dev/null; then exit 0; fi
     sleep 0.2
