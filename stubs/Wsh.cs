@@ -1,5 +1,6 @@
 // Stand-in for the Windows Script Host shortcut objects (IWshRuntimeLibrary): Save writes the
-// shortcut file at its path as plain key=value lines holding what was set.
+// shortcut file at its path (making the folder, as a desktop always exists on Windows) as
+// plain key=value lines holding what was set.
 using System.IO;
 
 namespace IWshRuntimeLibrary
@@ -43,6 +44,7 @@ namespace IWshRuntimeLibrary
 
             public void Save()
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(_path));
                 File.WriteAllLines(_path, new[]
                 {
                     "TargetPath=" + TargetPath,

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Engine")]
     public class BookTests
     {
         private const long Nov10 = 1762768800000, Nov20 = 1763632800000, Dec24 = 1766570400000, Feb03 = 1770112800000;

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Engine")]
     public class EngineTests
     {
         public EngineTests()

@@ -12,21 +12,28 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
+    /// The tests that use the engine share it, and stop it at the end as the program does.
+    /// </summary>
+    [CollectionDefinition("Engine")]
+    public class EngineCollection : ICollectionFixture<EngineCollection>, IDisposable
+    {
+        public void Dispose()
+        {
+            if (Engine.Instance != null)
+                Engine.Instance.Uninit();
+        }
+    }
+
+    /// <summary>
     /// The engine as the program starts it (Program.InitEngine with the test App.config),
-    /// once per run, on data folders of its own under the temp folder.
+    /// once per run.
     /// </summary>
     public static class TestEngine
     {
-        public static readonly string Home = Path.Combine(Path.GetTempPath(), "tests-home-" + Process.GetCurrentProcess().Id);
-
         public static Engine Init()
         {
             if (Engine.Instance == null)
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
                 app.Program.InitEngine();
-            }
             return Engine.Instance;
         }
 
@@ -42,6 +49,12 @@ namespace Tests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
+        }
+
+        public static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            WaitFor(() => DateTime.Now > end);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Drawing;
 using System.Web;
 using System.Windows.Forms;
@@ -33,7 +32,7 @@ namespace app
 
         private static string Setting(string key)
         {
-            return ConfigurationManager.AppSettings[key];
+            return Program.Settings[key];
         }
 
         private void FormOAuth_Load(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Windows.Forms;
@@ -15,6 +16,12 @@ namespace app
         public const int VersionCode = 20;
 
         private const string RunKey = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
+
+        /// <summary>
+        /// App.config's appSettings as read at the start: under Mono, ConfigurationManager stops
+        /// answering them once System.Web's HttpUtility has been used, as every cloud request does.
+        /// </summary>
+        public static NameValueCollection Settings { get; private set; }
 
         [STAThread]
         static void Main()
@@ -34,12 +41,13 @@ namespace app
         /// </summary>
         public static void InitEngine()
         {
+            Settings = new NameValueCollection(ConfigurationManager.AppSettings);
             Engine.NewInstance();
             Engine engine = Engine.Instance;
             engine.AppDataPath = CreateFolder(Environment.SpecialFolder.ApplicationData);
             engine.LocalAppDataPath = CreateFolder(Environment.SpecialFolder.LocalApplicationData);
-            engine.Init(ConfigurationManager.AppSettings["HostName"], Constants.APP_KEY_D, Constants.APP_SECRET_D, VersionCode,
-                int.Parse(ConfigurationManager.AppSettings["EnvCode"]), bool.Parse(ConfigurationManager.AppSettings["Admin"]));
+            engine.Init(Settings["HostName"], Constants.APP_KEY_D, Constants.APP_SECRET_D, VersionCode,
+                int.Parse(Settings["EnvCode"]), bool.Parse(Settings["Admin"]));
         }
 
         private static string CreateFolder(Environment.SpecialFolder root)

@@ -22,7 +22,7 @@ if [ ! -f "$CERTS/server.crt" ]; then
     openssl x509 -req -in "$CERTS/server.csr" -CA "$CERTS/ca.crt" -CAkey "$CERTS/ca.key" -CAcreateserial \
         -days 3650 -extfile "$CERTS/san.ext" -out "$CERTS/server.crt" 2>/dev/null
 fi
-cert-sync --quiet --user "$CERTS/ca.crt"
+cert-sync --quiet "$CERTS/ca.crt"
 
 mkdir -p /tmp/cloud-store
 mcs -nologo -out:/tmp/cloud-store/ValviNoSetup.exe setup.cs
