@@ -64,7 +64,10 @@ namespace Tests
         /// </summary>
         public static void Call(object target, string method, params object[] args)
         {
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+            Type type = target.GetType();
+            while (type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly) == null)
+                type = type.BaseType;
+            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Invoke(target, args);
         }
 
         /// <summary>

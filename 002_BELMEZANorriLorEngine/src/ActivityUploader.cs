@@ -387,7 +387,9 @@ namespace BELMEZA.NorriLor.Engine
                 {
                     if (this._localActicities.WaitingCount <= 0)
                     {
-                        Monitor.Wait(_syncLock);
+                        // Dispose may have pulsed before this thread waits; then it must not wait.
+                        if (!this._uploadAbort)
+                            Monitor.Wait(_syncLock);
                         continue;
                     }
                 }
@@ -469,7 +471,7 @@ namespace BELMEZA.NorriLor.Engine
                             }
                         }
                     }
-                    if (!this._needUploadFiles)
+                    if (!this._needUploadFiles && !this._uploadAbort)
                         Monitor.Wait(_syncLock);
                 }
                 finally

@@ -200,14 +200,13 @@ namespace BELMEZA.NorriLor.Engine
             }
         }
         /// <summary>
-        /// The uploader is replaced by a fresh one, so nothing queued under the old account is sent
-        /// afterwards. The token is then cleared, and the baby list, local activities and baby
-        /// settings are deleted.
+        /// The uploader is stopped, so nothing queued under the old account is sent afterwards.
+        /// The token is then cleared, and the baby list, local activities and baby settings are
+        /// deleted before a fresh uploader loads the local activities.
         /// </summary>
         public void LoginOut()
         {
             this._activityUploader.Dispose();
-            this._activityUploader = new ActivityUploader(_dbCommon);
             this._user.LoginOut();
             // The token is read and written under CloudCommand.SyncLock, as in IsAuth and
             // AuthDone.
@@ -218,6 +217,7 @@ namespace BELMEZA.NorriLor.Engine
             this._dbCommon.BabyListTable.DeleteAll();
             this._dbCommon.LocalActivityTable.DeleteAll();
             this._dbCommon.BabysettingTable.DeleteAll();
+            this._activityUploader = new ActivityUploader(_dbCommon);
         }
         public bool IsBackup()
         {

@@ -105,6 +105,7 @@ namespace app
             // 
             // photoGallery
             // 
+            this.photoGallery.Name = "photoGallery";
             this.photoGallery.Location = new Point(10, 46);
             this.photoGallery.Size = new Size(420, 170);
             this.photoGallery.ShowAddBtn = true;
@@ -121,6 +122,7 @@ namespace app
             // 
             // btnOK
             // 
+            this.btnOK.Name = "btnOK";
             this.btnOK.Location = new Point(250, 318);
             this.btnOK.Size = new Size(80, 26);
             this.btnOK.Text = Properties.Resources.OK;
@@ -129,6 +131,7 @@ namespace app
             // 
             // btnCancel
             // 
+            this.btnCancel.Name = "btnCancel";
             this.btnCancel.Location = new Point(340, 318);
             this.btnCancel.Size = new Size(80, 26);
             this.btnCancel.Text = Properties.Resources.Cancel;
