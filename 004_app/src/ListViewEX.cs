@@ -5,8 +5,9 @@ using System.Windows.Forms;
 namespace app
 {
     /// <summary>
-    /// A details ListView that hosts controls in its cells. The hosted controls are laid over
-    /// their cells again whenever the list paints, scrolls, resizes or loses a row.
+    /// A details ListView that hosts controls in its cells. The hosted controls sit over the list
+    /// in its parent (so that the list's own drawing never covers them) and are laid over their
+    /// cells again whenever the list paints, scrolls, lays out, resizes or loses a row.
     /// </summary>
     public class ListViewEX : ListView
     {
@@ -42,7 +43,7 @@ namespace app
         public void AddEmbeddedControl(Control control, int column, int row, int width, int height)
         {
             _embedded.Add(new EmbeddedControl { Control = control, Column = column, Row = row, Width = width, Height = height });
-            Controls.Add(control);
+            (Parent ?? this).Controls.Add(control);
             PositionControls();
         }
 
@@ -62,7 +63,7 @@ namespace app
             if (index < 0)
                 return;
             _embedded.RemoveAt(index);
-            Controls.Remove(control);
+            control.Parent.Controls.Remove(control);
             control.Dispose();
         }
 
@@ -98,8 +99,10 @@ namespace app
                     cell.Width = Columns[0].Width;
                 int width = ec.Width < 0 ? cell.Width - 2 * ControlPadding : ec.Width;
                 int height = ec.Height < 0 ? cell.Height - 2 * ControlPadding : ec.Height;
-                ec.Control.Bounds = new Rectangle(cell.X + (cell.Width - width) / 2, cell.Y + (cell.Height - height) / 2, width, height);
+                Point origin = ec.Control.Parent == this ? Point.Empty : Location;
+                ec.Control.Bounds = new Rectangle(origin.X + cell.X + (cell.Width - width) / 2, origin.Y + cell.Y + (cell.Height - height) / 2, width, height);
                 ec.Control.Visible = cell.Bottom > 0 && cell.Top < ClientSize.Height;
+                ec.Control.BringToFront();
             }
         }
 
@@ -119,6 +122,12 @@ namespace app
         protected override void OnResize(System.EventArgs e)
         {
             base.OnResize(e);
+            PositionControls();
+        }
+
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
             PositionControls();
         }
     }

@@ -79,7 +79,7 @@ class Handler(http.server.BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 
     def log_message(self, fmt, *args):
-        sys.stderr.write("%s %s\n" % (self.headers.get("Host"), fmt % args))
+        sys.stderr.write("%s %s [%s]\n" % (self.headers.get("Host"), fmt % args, self.headers.get("User-Agent")))
 
     def send(self, code, body, ctype="application/json"):
         if isinstance(body, (dict, list)):
