@@ -216,7 +216,6 @@ namespace app
                     _loginPanel.ConnectState = ConnectionState.GetFileConfig;
                     break;
                 case ConnectionState.GetFileConfig:
-                    _loginPanel.ConnectState = ConnectionState.GetBabyList;
                     ShowMainPanel(true);
                     engine.User.RequestBabyList();
                     break;

@@ -10,8 +10,7 @@ namespace app
         Idle,
         Auth,
         Login,
-        GetFileConfig,
-        GetBabyList
+        GetFileConfig
     }
 
     public enum LoginType
