@@ -1,6 +1,8 @@
 // Stand-in for the user32 calls behind Win32API: Mono has no user32, so no window DC is given
-// (the callers then skip their border lines) and SetControlEnabled does what EnableWindow does.
+// (the callers then skip their border lines) and SetControlEnabled does what EnableWindow does:
+// the window takes no input, which goes to its parent, and Control.Enabled, and so the look, stays.
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 
 public static class Win32API
@@ -25,6 +27,8 @@ public static class Win32API
 
     public static void SetControlEnabled(Control control, bool enabled)
     {
-        control.Enabled = enabled;
+        typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
+            .GetMethod("EnableWindow", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+            .Invoke(null, new object[] { control.Handle, enabled });
     }
 }

@@ -72,6 +72,47 @@ namespace Tests
             }
         }
 
+        private static void Run(string file, string args)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false }))
+            {
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void TooLittleFreeSpaceWarnsAndStartsNoBackup()
+        {
+            using (var dir = new TempFolder())
+            using (FormMain form = Ui.StartSignedIn())
+            using (var dialogs = new Ui.Dialogs())
+            {
+                // A 20 MB drive of its own, far under the 500 MB a backup asks for.
+                string image = dir.Path + ".img";
+                Run("truncate", "-s 20M " + image);
+                Run("mkfs.ext4", "-q " + image);
+                Run("mount", "-o loop " + image + " " + dir.Path);
+                try
+                {
+                    string warning = string.Format(app.Properties.Resources.PoorFreeSpace, 500);
+                    Engine.Instance.BackupPath = dir.Path;
+                    MainPanel panel = form.MainPanel;
+                    Baby lily = Engine.Instance.User.FindBaby(2001);
+                    Ui.Field<Button>(panel, "btnBackup").PerformClick();
+                    Assert.False(lily.IsBackup());
+                    Assert.Equal(new[] { warning }, dialogs.Messages);
+                    Ui.Call(panel, "UpdateUI", lily);
+                    Assert.Equal(warning, Ui.Field<Label>(panel, "labelBackup").Text);
+                }
+                finally
+                {
+                    Run("umount", dir.Path);
+                    File.Delete(image);
+                }
+            }
+        }
+
         [Fact]
         public void AutomaticBackupStartsAtOnceThenAfterTheInterval()
         {

@@ -28,7 +28,7 @@ namespace Tests
                 TestEngine.WaitFor(() => CoverColor(form.MainPanel).G > 200);
 
                 BabyControl[] babies = list.Controls.OfType<BabyControl>().ToArray();
-                Ui.Call(babies[0], "BabyControl_KeyPressEventHandler", babies[0], new KeyEventArgs(Keys.Down));
+                Ui.Call(babies[0], "OnKeyUp", new KeyEventArgs(Keys.Down));
                 Assert.Equal(2002, list.CurrentBaby);
                 Assert.Equal(2002, Engine.Instance.User.DefaultBaby);
                 TestEngine.WaitFor(() => CoverColor(form.MainPanel).B > 150);

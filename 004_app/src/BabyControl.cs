@@ -134,7 +134,6 @@ namespace app
             this.Size = new System.Drawing.Size(200, 108);
             this.Click += new System.EventHandler(this.BabyControl_Click);
             this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.BabyControl_KeyPressEventHandler);
-            this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.BabyControl_KeyPressEventHandler);
             ((System.ComponentModel.ISupportInitialize)(this.pbAvatar)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pbLine)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pic_line)).EndInit();
