@@ -16,7 +16,7 @@ namespace Microsoft.WindowsAPICodePack.Shell
         public int ResourceId { get; private set; }
     }
 
-    public class ShellLibrary
+    public class ShellLibrary : IDisposable
     {
         public static bool IsPlatformSupported
         {
@@ -44,6 +44,10 @@ namespace Microsoft.WindowsAPICodePack.Shell
         public bool Remove(string folderPath)
         {
             throw new PlatformNotSupportedException();
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

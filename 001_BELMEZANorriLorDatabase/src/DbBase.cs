@@ -150,6 +150,11 @@ namespace BELMEZA.NorriLor.Database
 						Console.WriteLine("{0} Exception caught.", exx);
 						ex = exx.ToString();
 					}
+					finally
+					{
+						// Disposing a transaction that was not committed rolls it back.
+						tx.Dispose();
+					}
 				}	
 			}
 			catch(Exception exx)

@@ -59,75 +59,77 @@ namespace BELMEZA.NorriLor.Database
                     cmd.CommandType = System.Data.CommandType.Text;
                     cmd.CommandText = string.Format("SELECT * FROM {0}", _tableName);
 
-                    DbDataReader reader = cmd.ExecuteReader();
-                    if (reader != null)
+                    using (DbDataReader reader = cmd.ExecuteReader())
                     {
-                        while (reader.Read())
+                        if (reader != null)
                         {
-                            // The column index is looked up again on every row; renaming a schema
-                            // column breaks this lookup.
-                            int nameIndex = reader.GetOrdinal("name");
-                            string name = reader.GetString(nameIndex);
-                            if (string.IsNullOrEmpty(name))
+                            while (reader.Read())
                             {
-                                // Rows with an empty or null name are skipped rather than matched
-                                // against the field keys.
-                                continue;
-                            }
+                                // The column index is looked up again on every row; renaming a schema
+                                // column breaks this lookup.
+                                int nameIndex = reader.GetOrdinal("name");
+                                string name = reader.GetString(nameIndex);
+                                if (string.IsNullOrEmpty(name))
+                                {
+                                    // Rows with an empty or null name are skipped rather than matched
+                                    // against the field keys.
+                                    continue;
+                                }
 
-                            int valueIndex = reader.GetOrdinal("value");
-                            long value = reader.GetInt64(valueIndex);
+                                int valueIndex = reader.GetOrdinal("value");
+                                long value = reader.GetInt64(valueIndex);
 
-                            switch (name)
-                            {
-                                // 各项值的赋值
-                                case _fieldLastStartTime: 
-                                    info.lastStartTime = value;
-                                    break;
-                                case _fieldLastFinishedTime:
-                                    info.lastFinishedTime = value;
-                                    break;
-                                case _fieldStartTime:
-                                    info.startTime = value;
-                                    break;
-                                case _fieldActiUpdatedTime:
-                                    info.updateTime = value;
-                                    break;
-                                case _fieldVaccine:
-                                    // An undefined stored number leaves the field at Wait instead
-                                    // of casting to an unnamed enum value.
-                                    if (Enum.IsDefined(typeof(BackupState), value)) 
-                                    {
-                                        info.vaccine = (BackupState)value;
-                                    }
-                                    break;
-                                case _fieldRelative:
-                                    if (Enum.IsDefined(typeof(BackupState), value))
-                                    {
-                                        info.relative = (BackupState)value;
-                                    }
-                                    break;
-                                case _fieldGrowth:
-                                    if (Enum.IsDefined(typeof(BackupState), value))
-                                    {
-                                        info.growth = (BackupState)value;
-                                    }
-                                    break;
-                                case _fieldActivity: 
-                                    if (Enum.IsDefined(typeof(BackupState), value))
-                                    {
-                                        info.activity = (BackupState)value;
-                                    }
-                                    break;
-                                // Unknown keys are ignored, so extra rows in the table do not
-                                // disturb the result.
-                                default: 
-                                    break;
+                                switch (name)
+                                {
+                                    // 各项值的赋值
+                                    case _fieldLastStartTime: 
+                                        info.lastStartTime = value;
+                                        break;
+                                    case _fieldLastFinishedTime:
+                                        info.lastFinishedTime = value;
+                                        break;
+                                    case _fieldStartTime:
+                                        info.startTime = value;
+                                        break;
+                                    case _fieldActiUpdatedTime:
+                                        info.updateTime = value;
+                                        break;
+                                    case _fieldVaccine:
+                                        // An undefined stored number leaves the field at Wait instead
+                                        // of casting to an unnamed enum value.
+                                        if (Enum.IsDefined(typeof(BackupState), value)) 
+                                        {
+                                            info.vaccine = (BackupState)value;
+                                        }
+                                        break;
+                                    case _fieldRelative:
+                                        if (Enum.IsDefined(typeof(BackupState), value))
+                                        {
+                                            info.relative = (BackupState)value;
+                                        }
+                                        break;
+                                    case _fieldGrowth:
+                                        if (Enum.IsDefined(typeof(BackupState), value))
+                                        {
+                                            info.growth = (BackupState)value;
+                                        }
+                                        break;
+                                    case _fieldActivity: 
+                                        if (Enum.IsDefined(typeof(BackupState), value))
+                                        {
+                                            info.activity = (BackupState)value;
+                                        }
+                                        break;
+                                    // Unknown keys are ignored, so extra rows in the table do not
+                                    // disturb the result.
+                                    default: 
+                                        break;
+                                }
                             }
                         }
-                    }
 
-                    reader.Close();
+                        reader.Close();
+                    }
                 }
             }
             catch (Exception e)

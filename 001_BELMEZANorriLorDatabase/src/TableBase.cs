@@ -149,10 +149,9 @@ namespace BELMEZA.NorriLor.Database
 					
 					if(FillInsertCommandValues(cmd, obj))
 					{   
-						// Counted before executing, so a failed execute still reports 1 even
-						// though the exception is logged.
-						rowCount++;
+						// Counted after executing, so a failed execute reports 0.
 			   	 		cmd.ExecuteNonQuery();
+						rowCount++;
 					}
                 }
             }
@@ -235,8 +234,8 @@ namespace BELMEZA.NorriLor.Database
 					
 					if(FillUpdateCommandValues(cmd, obj))
 					{   
-						rowCount++;
 			   	 		cmd.ExecuteNonQuery();
+						rowCount++;
 					}
                 }
             }
@@ -275,10 +274,11 @@ namespace BELMEZA.NorriLor.Database
                 {
                     cmd.CommandType = System.Data.CommandType.Text;
                     cmd.CommandText = sqlCmd;
-                    DbDataReader dataReader = cmd.ExecuteReader();
-					
-					list = this.covertListResult<T>(dataReader);
-					dataReader.Close();
+                    using (DbDataReader dataReader = cmd.ExecuteReader())
+                    {
+                        list = this.covertListResult<T>(dataReader);
+                        dataReader.Close();
+                    }
                 }
             }
             catch (Exception ex)

@@ -442,8 +442,8 @@ namespace BELMEZA.NorriLor.Engine
                             }
                         }
                     }
-                    Monitor.Exit(_syncLock);
                     this._needUploadFiles = false;
+                    Monitor.Exit(_syncLock);
                 }
                 //创建活动
                 Monitor.Enter(_syncLock);

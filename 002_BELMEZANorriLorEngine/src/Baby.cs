@@ -593,11 +593,9 @@ namespace BELMEZA.NorriLor.Engine
                 int requestID = GetInt32(cmdParams, "requestID", 0);
                 if (requestID != _growthRequestID || _growthRequestID == 0)
                     return;
-                if (res == null || res.list == null)
-                    return;
 
                 int count = GetInt32(cmdParams, "count", 0);
-                if (result.code != 0 || count <= 0 || _dbBaby == null)
+                if (result.code != 0 || res == null || res.list == null || count <= 0 || _dbBaby == null)
                 {
                     Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), "Failed to backup growth:" + result.ToString());
                     _growthRequestID = 0;
@@ -788,7 +786,7 @@ namespace BELMEZA.NorriLor.Engine
             if (act == null || act.itemList == null)
                 return;
             List<ActivityItem> activityitemlist = act.itemList;
-            for (i = 0; i < activityitemlist.Count; i++)
+            for (i = activityitemlist.Count - 1; i >= 0; i--)
             {
                 ActivityItem item = activityitemlist[i];
                 if (item.type != 0 && item.type != 2 && item.type != 1)
@@ -1088,6 +1086,7 @@ namespace BELMEZA.NorriLor.Engine
         {
             if (_backupInfo.activity == BackupState.DataError
                 || _backupInfo.activity == BackupState.DbError
+                || _backupInfo.relative == BackupState.DataError
                 || _backupInfo.relative == BackupState.DbError
                 || _backupInfo.growth == BackupState.DataError
                 || _backupInfo.growth == BackupState.DbError
@@ -2093,7 +2092,7 @@ namespace BELMEZA.NorriLor.Engine
                 // A stored startTime less than ten hours old means an interrupted run is resumed
                 // and its section states are kept, so finished sections are not fetched again. An
                 // older or missing startTime resets every section and starts a full run.
-                if (_backupInfo.startTime <= 0 || (DateTime.UtcNow.Ticks - _backupInfo.startTime) > 36000000000)
+                if (_backupInfo.startTime <= 0 || (DateTime.UtcNow.Ticks - _backupInfo.startTime) > 360000000000)
                 {
                     //十小时，以后可能会有备份时间特别长的，可能需要重新修改。
                     _backupInfo.startTime = DateTime.UtcNow.Ticks;

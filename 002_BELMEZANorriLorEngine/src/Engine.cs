@@ -287,6 +287,7 @@ namespace BELMEZA.NorriLor.Engine
         {
             Dictionary<string, Object> cmdParams = new Dictionary<string, Object>();
             cmdParams.Add("type", type);
+            cmdParams.Add("errorInfo", errorInfo);
             new CloudCommand().RunPost(Constants.ApiReportClientError, cmdParams, Utils.GetDeviceInfo(), typeof(BTBase.CommonRes), CloudRequestCallback);
         }
         public int CheckUpdate(int versionCode, CloudCommandCallback callback)
@@ -396,7 +397,7 @@ namespace BELMEZA.NorriLor.Engine
         /// </summary>
         public static BTLogInfo GetLogInfo()
         {
-            StackTrace st = new StackTrace(new StackFrame(true));
+            StackTrace st = new StackTrace(new StackFrame(1, true));
             StackFrame sf = st.GetFrame(0);
             return new BTLogInfo { filename = sf.GetFileName(), linenum = sf.GetFileLineNumber() };
         }

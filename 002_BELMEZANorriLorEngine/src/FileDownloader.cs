@@ -132,7 +132,7 @@ namespace BELMEZA.NorriLor.Engine
 
             if (fileStream == null)
             {
-                this._result = (int)BTErrorCode.Ok;
+                this._result = (int)BTErrorCode.ServCloudDownError;
                 DownloadFinishedEvent();
                 return;
             }
@@ -149,7 +149,7 @@ namespace BELMEZA.NorriLor.Engine
                 request.UserAgent = CloudCommand.GetUseragent();
                 request.KeepAlive = false;
                 if (completedLength > 0)
-                    request.AddRange((int)completedLength);
+                    request.AddRange(completedLength);
                 
                 response = (HttpWebResponse)request.GetResponse();
                 length = response.ContentLength + completedLength;
@@ -230,6 +230,8 @@ namespace BELMEZA.NorriLor.Engine
                         }
                     } catch { }
                 }
+                if (ret != null)
+                    ret.Close();
             }
             catch (Exception e)
             {
@@ -262,7 +264,7 @@ namespace BELMEZA.NorriLor.Engine
                     request.Abort();
                     request = null;
                 }
-                if (completedLength >= 0 && (completedLength >= length) && System.IO.File.Exists(tempFile))
+                if (length > 0 && (completedLength >= length) && System.IO.File.Exists(tempFile))
                 {
                     try
                     {

@@ -171,16 +171,16 @@ namespace BELMEZA.NorriLor.Engine
                     // _uploadAbort after every wake.
                     if (_uploadQueue.Count <= 0 || _fileUploaders.Count >= _maxThreads)
                     {
-                        Monitor.Wait(_uploadLock);
+                        if (!_uploadAbort)
+                            Monitor.Wait(_uploadLock);
                         continue;
                     }
                     LocalFileData fileData = _uploadQueue[0];
                     _uploadQueue.RemoveAt(0);
                     if (fileData != null)
                     {
-                        FileUploader uploader = new FileUploader(fileData, _maxImageWidth, _maxImageHeight);
-                        uploader.UploadFinished += new FileUploadFinishedEventHandler(UploadFinishedEvent);
-                        uploader.UploadProgress += new FileUploadProgressEventHandler(UploadProgressEvent);
+                        FileUploader uploader = new FileUploader(fileData, _maxImageWidth, _maxImageHeight,
+                            new FileUploadFinishedEventHandler(UploadFinishedEvent), new FileUploadProgressEventHandler(UploadProgressEvent));
                         _fileUploaders.Add(uploader);
                     }
                 }

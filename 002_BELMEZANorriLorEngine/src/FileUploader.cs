@@ -44,16 +44,18 @@ namespace BELMEZA.NorriLor.Engine
         private volatile bool _cancel;
 
         /// <summary>
-        /// The upload thread starts inside the constructor, so work begins before the caller gets
-        /// the object back. It is a background thread, so an unfinished upload does not keep the
+        /// The upload thread starts inside the constructor, so the handlers are attached before
+        /// it starts. It is a background thread, so an unfinished upload does not keep the
         /// process alive.
         /// </summary>
-        public FileUploader(LocalFileData fileData, int maxWidth, int maxHeight)
+        public FileUploader(LocalFileData fileData, int maxWidth, int maxHeight, FileUploadFinishedEventHandler finished, FileUploadProgressEventHandler progress)
         {
             _fileData = fileData;
             _maxWidth = maxWidth;
             _maxHeight = maxHeight;
             _cancel = false;
+            UploadFinished += finished;
+            UploadProgress += progress;
 
             var thread = new System.Threading.Thread(Run);
             thread.IsBackground = true;

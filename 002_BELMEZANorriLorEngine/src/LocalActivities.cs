@@ -234,6 +234,7 @@ namespace BELMEZA.NorriLor.Engine
             {
                 newActi.JoinStat = false;
                 _fActicities.Add(actID, newActi);
+                ComputeProgress();
             }
             else
             {

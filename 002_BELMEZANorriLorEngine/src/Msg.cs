@@ -52,7 +52,7 @@ namespace BELMEZA.NorriLor.Engine
                 this.type = value;
             }
         }
-        public string ToString()
+        public override string ToString()
         {
             return this.datetime.ToString() + "\t" + this.text + "\n";
         }

@@ -89,6 +89,7 @@ namespace BELMEZA.NorriLor.Engine
         {
             if (datas == null || datas.Count <= 0)
             {
+                StopBackup();
                 _babyList = new List<Baby>();
                 return;
             }

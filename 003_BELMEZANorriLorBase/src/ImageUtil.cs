@@ -58,10 +58,12 @@ namespace BELMEZA.NorriLor.Base
         public static Image Crop(Image img, Rectangle cropArea)
         {
             // Copying into a new Bitmap first lets Clone work on any Image, not only a Bitmap. The
-            // copy is never disposed here, and Clone throws if cropArea falls outside the bitmap.
-            Bitmap bmpImg = new Bitmap(img);
-            Bitmap bmpCrop = bmpImg.Clone(cropArea, bmpImg.PixelFormat);
-            return bmpCrop;
+            // copy is disposed here, and Clone throws if cropArea falls outside the bitmap.
+            using (Bitmap bmpImg = new Bitmap(img))
+            {
+                Bitmap bmpCrop = bmpImg.Clone(cropArea, bmpImg.PixelFormat);
+                return bmpCrop;
+            }
         }
 
         /// <summary>
@@ -93,9 +95,9 @@ namespace BELMEZA.NorriLor.Base
             int nNWidth = (int)(nWidth * nRate);
             int nNHeight = (int)(nHeight * nRate);
 
-            // Keeping the source pixel format can throw for indexed formats, because
-            // Graphics.FromImage cannot draw on an indexed bitmap.
-            Image retImg = new Bitmap(nNWidth, nNHeight, image.PixelFormat);
+            // The source pixel format is kept, except that an indexed one becomes 32-bit ARGB,
+            // because Graphics.FromImage cannot draw on an indexed bitmap.
+            Image retImg = new Bitmap(nNWidth, nNHeight, (image.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : image.PixelFormat);
             using (Graphics g = Graphics.FromImage(retImg))
             {
 		        g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
@@ -180,7 +182,7 @@ namespace BELMEZA.NorriLor.Base
             int nNWidth = (int)(nWidth * nRate + 2f);
             int nNHeight = (int)(nHeight * nRate + 2f);
 
-            Image retImg = new Bitmap(nNWidth, nNHeight, srcImg.PixelFormat);
+            Image retImg = new Bitmap(nNWidth, nNHeight, (srcImg.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : srcImg.PixelFormat);
 
             using (Graphics g = Graphics.FromImage(retImg))
             {
@@ -395,10 +397,12 @@ namespace BELMEZA.NorriLor.Base
             Orientations orientation = GetExifOrientation(imgSrc);
 
             Size sizeRst = new Size();
-            // For 90 and 270 degree orientations the stored pixels are sideways, so the limit is
-            // swapped before resizing and rotation turns it back.
+            // For orientations with a quarter turn (90, 270, transpose, transverse) the stored
+            // pixels are sideways, so the limit is swapped before resizing and rotation turns it back.
             if (orientation == Orientations.Rotate90 ||
-                orientation == Orientations.Rotate270)
+                orientation == Orientations.Rotate270 ||
+                orientation == Orientations.Transpose ||
+                orientation == Orientations.Transverse)
             {
                 sizeRst.Width = size.Height;
                 sizeRst.Height = size.Width;
@@ -536,7 +540,9 @@ namespace BELMEZA.NorriLor.Base
             Orientations orientation = GetExifOrientation(imgSrc);
             Size sizeRst = new Size();
             if (orientation == Orientations.Rotate90 ||
-                orientation == Orientations.Rotate270)
+                orientation == Orientations.Rotate270 ||
+                orientation == Orientations.Transpose ||
+                orientation == Orientations.Transverse)
             {
                 sizeRst.Width = size.Height;
                 sizeRst.Height = size.Width;

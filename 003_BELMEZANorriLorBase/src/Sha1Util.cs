@@ -15,9 +15,10 @@ namespace BELMEZA.NorriLor.Base
             Encoding enc = Encoding.ASCII;
             byte[] keyBytes = enc.GetBytes(key);
             byte[] dataBytes = enc.GetBytes(data);
-            HMACSHA1 sha1 = new HMACSHA1(keyBytes);
-            MemoryStream stream = new MemoryStream(dataBytes);
-            byte[] res = sha1.ComputeHash(stream);
+            byte[] res;
+            using (HMACSHA1 sha1 = new HMACSHA1(keyBytes))
+            using (MemoryStream stream = new MemoryStream(dataBytes))
+                res = sha1.ComputeHash(stream);
             string returnValue = Convert.ToBase64String(res, Base64FormattingOptions.None);
             returnValue = returnValue.Replace('/', '_');
             returnValue = returnValue.Replace('+', '.');//返回签名结果

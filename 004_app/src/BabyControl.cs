@@ -37,6 +37,10 @@ namespace app
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing && _image != null)
+                _image.Dispose();
+            if (disposing && _mask != null)
+                _mask.Dispose();
         }
 
         private void InitializeComponent()
@@ -330,13 +334,18 @@ namespace app
             using (Graphics dstGraphics = Graphics.FromImage(_image))
             {
                 SolidBrush brush = new SolidBrush(Color.Transparent);
+                // Copied over, not blended, so the old avatar is cleared.
+                dstGraphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
                 dstGraphics.FillRectangle(brush, new Rectangle(0, 0, _image.Width, _image.Height));
+                dstGraphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
                 brush.Dispose();
                 if (!string.IsNullOrEmpty(_avatar))
                 {
                     try
                     {
-                        Bitmap srcImage = ImageUtil.ResizeToFitOut(Image.FromFile(_avatar), pbAvatar.Size) as Bitmap;
+                        Bitmap srcImage;
+                        using (Image fileImage = Image.FromFile(_avatar))
+                            srcImage = ImageUtil.ResizeToFitOut(fileImage, pbAvatar.Size) as Bitmap;
                         if (srcImage != null)
                         {
                             // The round mask is applied only when it matches _image exactly.
@@ -366,7 +375,8 @@ namespace app
                 // resize result that is not a Bitmap.
                 if (!drawflag)
                 {
-                    DrawImage(dstGraphics, _image.Width, _image.Height, app.Properties.Resources.default_avater);
+                    using (Bitmap defaultAvatar = app.Properties.Resources.default_avater)
+                        DrawImage(dstGraphics, _image.Width, _image.Height, defaultAvatar);
                 }
                 pbAvatar.Image = _image;
             }

@@ -340,15 +340,15 @@ namespace app
             if (InvokeRequired)
             {
                 // This runs on the downloader's thread. BeginInvoke needs a window handle, so it
-                // spins until one exists. If the handle is never created, this thread never leaves
-                // the loop.
-                while (!IsHandleCreated)
+                // spins until one exists, or until the control is disposed and the result dropped.
+                while (!IsHandleCreated && !IsDisposed)
                 {
                     System.Threading.Thread.Sleep(10);
                 }
                 // The call is queued to the UI thread and not awaited, so the unsubscribe below
                 // may run before AvatarDownloadDone does.
-                BeginInvoke(new DownloadDone(AvatarDownloadDone), new object[] { baby.BabyData.bid.Value, e.Result, e.Filename });
+                if (IsHandleCreated)
+                    BeginInvoke(new DownloadDone(AvatarDownloadDone), new object[] { baby.BabyData.bid.Value, e.Result, e.Filename });
             }
             else
             {
@@ -418,6 +418,8 @@ namespace app
 
         private void CreateBabyControls()
         {
+            while (Controls.Count > 0)
+                Controls[0].Dispose();
             Controls.Clear();
 
             // Layout is held for the whole batch of adds so the panel lays out once at

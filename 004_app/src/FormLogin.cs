@@ -73,7 +73,7 @@ namespace app
         private void Form_MouseDown(object sender, MouseEventArgs e)
         {
             //只有顶层区域才可以拖动
-            Rectangle titleRect = new Rectangle(0, 0, this.Size.Width, this.Location.Y);
+            Rectangle titleRect = new Rectangle(0, 0, this.Size.Width, this.picTitle.Height);
             if (e.Button == MouseButtons.Left && titleRect.Contains(e.X,e.Y))
             {
                 _isMouseDown = true;

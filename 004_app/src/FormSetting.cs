@@ -210,6 +210,7 @@ namespace app
 
                     Console.WriteLine("{0} Exception caught.", ex);
                 }
+                lib.Dispose();
             }
         }
 
@@ -320,19 +321,21 @@ namespace app
 
         private void btnChangeFolder_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog folderBrowserDlg = new FolderBrowserDialog();
-            folderBrowserDlg.SelectedPath = textBoxFolder.Text;
-            if (folderBrowserDlg.ShowDialog() == DialogResult.OK)
+            using (FolderBrowserDialog folderBrowserDlg = new FolderBrowserDialog())
             {
-                string folder = folderBrowserDlg.SelectedPath;
-                // Only the text box changes here. Nothing is saved until OK.
-                textBoxFolder.Text = folderBrowserDlg.SelectedPath;
-
-                long space = Utils.GetAvailableFreeSpace(folder);
-                if (space < (500 * 1024 * 1024))
+                folderBrowserDlg.SelectedPath = textBoxFolder.Text;
+                if (folderBrowserDlg.ShowDialog() == DialogResult.OK)
                 {
-                    string strTips = string.Format(Properties.Resources.PoorFreeSpace, 500);
-                    MessageBox.Show(strTips, Properties.Resources.AppName);
+                    string folder = folderBrowserDlg.SelectedPath;
+                    // Only the text box changes here. Nothing is saved until OK.
+                    textBoxFolder.Text = folderBrowserDlg.SelectedPath;
+
+                    long space = Utils.GetAvailableFreeSpace(folder);
+                    if (space < (500 * 1024 * 1024))
+                    {
+                        string strTips = string.Format(Properties.Resources.PoorFreeSpace, 500);
+                        MessageBox.Show(strTips, Properties.Resources.AppName);
+                    }
                 }
             }
         }

@@ -574,7 +574,7 @@ namespace app
 			}
 			else
 			{
-				SetState(CheckState.Checking);
+				SetState(CheckState.CheckError);
 			}
 		}
 		public delegate void RequestDone(int result);

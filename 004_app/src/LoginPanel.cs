@@ -139,6 +139,8 @@ namespace app
 			this.tmNavigation.AutoReset = true;
 			// The pictures change every 3 seconds, and AutoReset keeps this repeating.
 			this.tmNavigation.Interval = 3000d;
+			// Elapsed runs on this panel's UI thread, as the views it steps are controls.
+			this.tmNavigation.SynchronizingObject = this;
 			this.tmNavigation.Elapsed += new ElapsedEventHandler(this.OnNavigationChange);
 			this.tmNavigation.Start();
 		}
@@ -203,8 +205,8 @@ namespace app
 		private void btnSina_Click(object sender, EventArgs e)
 		{
 			this._loginType = LoginType.SinaWeibo;
-			// The constructor wires LoginHandler to loginPanel_Login, so this runs that method.
-			// _loginType is set first so DoLogin can read it.
+			// The constructor wires LoginHandler to loginPanel_Login, which reaches DoLogin once
+			// authorised. _loginType is set first so DoLogin can read it.
 			if (LoginHandler != null)
 				LoginHandler(this, e);
 		}
@@ -267,6 +269,8 @@ namespace app
 		private void lnkRALLANORLogin_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			this._loginType = LoginType.Account;
+			if (this.frmLogin != null)
+				this.frmLogin.Dispose();
 			this.frmLogin = new FormLogin();
 			this.frmLogin.Login += new EventHandler(this.loginPanel_Login);
 			// ShowDialog blocks until the form closes. The form's Login event also goes to
@@ -291,6 +295,8 @@ namespace app
 				FormOAuth frmOAuth = new FormOAuth();
 				frmOAuth.LoginType = this._loginType;
 				DialogResult result = frmOAuth.ShowDialog();
+				// The token fields below stay readable once the form is disposed.
+				frmOAuth.Dispose();
 				// Any result other than OK, including Cancel, puts the state back to Idle.
 				if (result != DialogResult.OK)
 				{
@@ -361,8 +367,7 @@ namespace app
 				}
 				else
 				{
-					this._engine.User.Login(this.mAccount, this.mPassword);
-					this._connState = ConnectionState.Login;
+					this.DoLogin();
 				}
 			}
 			else
@@ -382,6 +387,7 @@ namespace app
 				MessageBox.Show(Properties.Resources.ErrorInputNameORPassword, Properties.Resources.AppName);
 				return;
 			}
+			this._loginType = LoginType.Account;
 			// The cursor stays AppStarting only while loginPanel_Login runs on this thread.
 			this.Cursor = Cursors.AppStarting;
 			this.loginPanel_Login(sender, e);

@@ -324,6 +324,8 @@ namespace app {
                 }
                 try {
                     image = ImageUtil.ResizeToFitOut(tmpImage, this.pic_cover.Size);
+                    if (tmpImage != null)
+                        tmpImage.Dispose();
                 } catch (Exception tmpE) {
                     Engine.Instance.Log(MsgType.Error, Engine.GetLogInfo(), tmpE);
                     Console.WriteLine("{0} Exception caught.", tmpE);
@@ -426,6 +428,7 @@ namespace app {
             form.CurrentBabyID = this.babyListControl.CurrentBaby;
             form.ActivityDeleted += new EventHandler(uploadList_DeleteActivity);
             form.ShowDialog();
+            form.Dispose();
         }
         private void btnUpload_Click(object sender, EventArgs e) {
             if (this.babyListControl.CurrentBaby == 0) {
@@ -435,17 +438,21 @@ namespace app {
             fileDlg.Multiselect = true;
             fileDlg.Filter = app.Properties.Resources.PhotoFilter;
             fileDlg.FilterIndex = 0;
-            if (fileDlg.ShowDialog() != DialogResult.OK) {
+            DialogResult picked = fileDlg.ShowDialog();
+            string[] listPhotoPath = fileDlg.FileNames;
+            fileDlg.Dispose();
+            if (picked != DialogResult.OK) {
                 return;
             }
-            string[] listPhotoPath = fileDlg.FileNames;
             if (listPhotoPath == null || listPhotoPath.Length <= 0) {
                 return;
             }
             FormAddNew formAddNew = new FormAddNew();
             formAddNew.CurrentBabyID = this.babyListControl.CurrentBaby;
             formAddNew.AddFiles(listPhotoPath);
-            if (formAddNew.ShowDialog() != DialogResult.OK) {
+            DialogResult added = formAddNew.ShowDialog();
+            formAddNew.Dispose();
+            if (added != DialogResult.OK) {
                 return;
             }
             this.btnUploadList.Enabled = IsListEnable();
@@ -459,6 +466,10 @@ namespace app {
             }
             List<Baby> babyList = user.BabyList;
             if (babyList == null || babyList.Count <= 0) {
+                return;
+            }
+            // Only one backup runs at a time: none starts while any child is backing up.
+            if (user.IsBackup()) {
                 return;
             }
             long backupTime = engine.BackupTime;

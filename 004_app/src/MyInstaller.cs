@@ -80,8 +80,8 @@ namespace app {
 			try {
 				Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser;
 				// DeleteValue throws when there is no SelneNia value, and that case is logged.
-				Microsoft.Win32.RegistryKey stkey = rk.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-				stkey.DeleteValue("SelneNia");
+				using (Microsoft.Win32.RegistryKey stkey = rk.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run"))
+					stkey.DeleteValue("SelneNia");
 				rk.Close();
 			} catch (Exception ex) {
 				BELMEZA.NorriLor.Engine.Engine.Instance.Log(BELMEZA.NorriLor.Engine.MsgType.Error, BELMEZA.NorriLor.Engine.Engine.GetLogInfo(), ex);

@@ -154,8 +154,7 @@ namespace app
                 {
                     //需要重新绘制每一个控件
                     int offest = (int)((Width + _margin) * time_offset / _duration);
-                    // Modulo wraps the index, so after Next() pushes past the last image the first
-                    // one is shown again without _currentIndex ever being reset.
+                    // Next() wraps the index, so past the last image the first one is shown again.
                     Image cur = _listImage[_currentIndex % _listImage.Count];
                     Image next = _listImage[_nextIndex % _listImage.Count];
                     Rectangle newImagerect = getDrawRect(offest, cur);
@@ -229,6 +228,7 @@ namespace app
                     g.DrawImage(_listDot[0], circle);
                 }
             }
+            brush.Dispose();
         }
         #endregion
         #region
@@ -271,9 +271,8 @@ namespace app
             {
                 return;
             }
-            // The index is not bounded here. It wraps only when used through the modulo in
-            // painting.
-            _nextIndex = _currentIndex + 1;
+            // Past the last image the index wraps to the first.
+            _nextIndex = (_currentIndex + 1) % _listImage.Count;
             // Start animating
             _animating = true;
             // Get current cTime

@@ -107,6 +107,7 @@ namespace app
             this.pictureBoxBanner.Size = new Size(88, 88);
             this.pictureBoxBanner.TabIndex = 19;
             this.pictureBoxBanner.TabStop = false;
+            this.pictureBoxBanner.Click += new EventHandler(this.pictureBoxBanner_Click);
             // 
             // richTextBox2
             // 
@@ -139,7 +140,7 @@ namespace app
             // pictureBox2
             // 
             this.pictureBox2.Image = Properties.Resources.loading;
-            this.pictureBox2.Location = new Point(-33, 82);
+            this.pictureBox2.Location = new Point(105, 82);
             this.pictureBox2.Name = "pictureBox2";
             this.pictureBox2.Size = new Size(20, 20);
             this.pictureBox2.TabIndex = 16;
@@ -159,6 +160,7 @@ namespace app
             this.linkLabel1.TabStop = true;
             this.linkLabel1.Text = "www.babyspace.example";
             this.linkLabel1.VisitedLinkColor = Color.FromArgb(172, 172, 172);
+            this.linkLabel1.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
             // 
             // label6
             // 

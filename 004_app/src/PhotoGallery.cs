@@ -173,6 +173,8 @@ namespace app
                         {
                             Controls.Remove(_addBtn);
                         }
+                        if (_addBtn != null)
+                            _addBtn.Dispose();
 
                         // Dropped so that the next true value builds a new tile.
                         _addBtn = null;
@@ -500,7 +502,16 @@ namespace app
             string fileName = state as string;
 
             Image image = BELMEZA.NorriLor.Base.ImageUtil.LoadFitOutImage(fileName, size);
-            this.BeginInvoke(new ImageLoadDone(ImageLoadFinished), fileName, image);
+            try
+            {
+                this.BeginInvoke(new ImageLoadDone(ImageLoadFinished), fileName, image);
+            }
+            catch (InvalidOperationException)
+            {
+                // The gallery was closed while loading: its handle is gone and the image unused.
+                if (image != null)
+                    image.Dispose();
+            }
         }
 
         private void LoadImage(string fileName, ImageLoadPair pair)
@@ -560,6 +571,9 @@ namespace app
                         if (pair != null && pair.pictureBox != null)
                         {
                             Controls.Remove(pair.pictureBox);
+                            if (pair.pictureBox.Image != null)
+                                pair.pictureBox.Image.Dispose();
+                            pair.pictureBox.Dispose();
 
                             SuspendLayout();
                             // Every remaining control, including the add tile if it is present, is

@@ -12,7 +12,7 @@ namespace BELMEZA.NorriLor.Engine.Book
 	{
         /// <summary>
         /// Emits bookCount first, then each book as b[i]. i advances even when a book fails, so the
-        /// indexes of b match bookList.
+        /// indexes of b match bookList; a failed book writes nothing.
         /// </summary>
         public void OutBookList(List<Book> bookList)
         {
@@ -26,7 +26,6 @@ namespace BELMEZA.NorriLor.Engine.Book
                 string cover = book.cover;
                 List<BTBase.Activity> activityList = book.activityList;
 
-                WriteData(string.Format("b[{0}]=", i));
                 // The cover lives in a per-date subfolder when GetSaveFolder returns one,
                 // otherwise directly under the photo path.
                 string folder = Utils.GetSaveFolder(book.coverDate);
@@ -51,7 +50,7 @@ namespace BELMEZA.NorriLor.Engine.Book
                     book.activityList = activityList;
                     book.activityCount = activityList.Count;
                     book.cover = this.ConvertFileData(photoPath, book.cover, null);
-                    WriteData(jss.Serialize(book));
+                    WriteData(string.Format("b[{0}]=", i) + jss.Serialize(book));
                 }
                 catch (Exception ex)
                 {

@@ -201,6 +201,7 @@ namespace BELMEZA.NorriLor.Engine.Book
         {
             WriteData("$.bookData.babyData=");
             // Falls back to defAvatar when the child has no avatar of its own.
+            string ownAvatar = babyData.avatar;
             string avtar = babyData.avatar != null ? babyData.avatar : babyData.defAvatar;
             string cover = babyData.cover;
             // The fields hold page-ready JSON only while serializing. They are restored
@@ -210,7 +211,7 @@ namespace BELMEZA.NorriLor.Engine.Book
             JavaScriptSerializer jss = new JavaScriptSerializer();
             jss.MaxJsonLength = int.MaxValue;
             WriteData(jss.Serialize(babyData));
-            babyData.avatar = avtar;
+            babyData.avatar = ownAvatar;
             babyData.cover = cover;
         }
         /// <summary>
