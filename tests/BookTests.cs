@@ -90,6 +90,18 @@ namespace Tests
                 Assert.Contains("lt;b", html);
                 Assert.DoesNotContain("<b>", html);
                 Assert.EndsWith("})(jQuery);\n//]]></script> </body></html>\n", html);
+
+                // A book that fails to serialize leaves no dangling "b[1]=" in the shelf's script.
+                Book broken = new Book { activityList = null, pageList = new List<Page>() };
+                using (var shelf = new BookShelfOut { PhotoPath = "../photos", ThumbnailFullPath = dir.Path })
+                {
+                    shelf.Start(template, output);
+                    shelf.OutBookList(new List<Book> { maker.BookList[0], broken });
+                    shelf.Finish();
+                }
+                html = File.ReadAllText(output);
+                Assert.Contains("b[0]={", html);
+                Assert.DoesNotContain("b[1]", html);
             }
         }
     }

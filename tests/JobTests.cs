@@ -65,6 +65,16 @@ namespace Tests
                 Ui.Field<Button>(panel, "btnPreview").PerformClick();
                 Assert.Equal(new[] { app.Properties.Resources.ErrorNoBookFile }, dialogs.Messages);
 
+                // A folder in the way of a relative's avatar: the download fails, and so does the backup.
+                string avatar = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(BabyBook(dir.Path)), "book-data", "thumbnail", "relative")).Single();
+                File.Delete(avatar);
+                Directory.CreateDirectory(avatar + ".tmp");
+                backup.PerformClick();
+                TestEngine.WaitFor(() => lily.State == BabyBackupState.Failed, 60);
+                Assert.False(File.Exists(avatar));
+                Ui.Call(panel, "UpdateUI", lily);
+                Assert.Equal(app.Properties.Resources.backup_failed, Ui.Field<Label>(panel, "labelBackup").Text);
+
                 lily.BabyData.right = 2;
                 backup.PerformClick();
                 Assert.False(lily.IsBackup());
@@ -133,6 +143,9 @@ namespace Tests
                 Assert.True(leo.IsBackup());
                 TestEngine.WaitFor(() => !leo.IsBackup(), 60);
                 long first = leo.GetLastBackupTime();
+                // Of the entry's three photos, the two whose files are not ready are not fetched.
+                string month = Path.Combine(dir.Path, app.Properties.Resources.BackupFolder, "Leo", "photos", "2025-11");
+                Assert.Equal(new[] { "IMG_p4.jpg" }, Directory.GetFiles(month).Select(Path.GetFileName));
 
                 Engine.Instance.BackupTime = 3600;
                 Ui.Call(panel, "AutoBackup");
@@ -209,6 +222,28 @@ namespace Tests
         }
 
         [Fact]
+        public void UpdateCheckThatCannotAuthoriseShowsTheError()
+        {
+            string host = CloudCommand.HostName;
+            using (FormMain form = Ui.StartSignedOut())
+            using (var update = new FormUpdate())
+            {
+                // Nothing answers on port 1.
+                CloudCommand.HostName = "cloud.test:1";
+                try
+                {
+                    update.Show();
+                    Label title = Ui.Field<Label>(update, "labelTitle");
+                    TestEngine.WaitFor(() => title.Text == app.Properties.Resources.CheckNewVersion4);
+                }
+                finally
+                {
+                    CloudCommand.HostName = host;
+                }
+            }
+        }
+
+        [Fact]
         public void ClosingHidesToTheNotificationAreaOrExits()
         {
             using (FormMain form = Ui.StartSignedIn())
@@ -235,6 +270,8 @@ namespace Tests
             engine.Log(MsgType.Information, Engine.GetLogInfo(), text);
             Assert.Contains(text, File.ReadAllText(engine.localLog.getFilePath()));
             TestEngine.WaitFor(() => TestEngine.CloudState().Contains(text));
+            engine.ReportClientError(1, "error " + text);
+            TestEngine.WaitFor(() => TestEngine.CloudState().Contains("error " + text));
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using app;
 using BELMEZA.NorriLor.Engine;
@@ -49,7 +51,14 @@ namespace Tests
             using (FormMain form = Ui.StartSignedIn("solo@example.com", "solo123"))
             {
                 Assert.Empty(Engine.Instance.User.BabyList);
-                Assert.True(Ui.Field<NoBabyPanel>(form.MainPanel, "_noBabyPanel").Visible);
+                NoBabyPanel noBaby = Ui.Field<NoBabyPanel>(form.MainPanel, "_noBabyPanel");
+                Assert.True(noBaby.Visible);
+
+                // The banner and the link open the site: the click reaches Process.Start, which
+                // has no browser to run here.
+                LinkLabel link = Ui.Find<LinkLabel>(noBaby, "linkLabel1");
+                Assert.IsType<Win32Exception>(Assert.Throws<TargetInvocationException>(() => Ui.Call(Ui.Find<PictureBox>(noBaby, "pictureBoxBanner"), "OnClick", EventArgs.Empty)).InnerException);
+                Assert.IsType<Win32Exception>(Assert.Throws<TargetInvocationException>(() => Ui.Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]))).InnerException);
             }
         }
     }

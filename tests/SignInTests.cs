@@ -82,6 +82,9 @@ namespace Tests
             using (FormMain form = Ui.StartSignedOut())
             using (new Ui.Dialogs(dialog => ((FormOAuth)dialog).CheckRedirect(new Uri("https://apiuser.cloud.test:8443/oauth/done#access_token=qq-token&expires_in=7200"))))
             {
+                // Already authorised, as after a failed sign-in: the button still asks QQ.
+                Engine.Instance.DoAuth();
+                TestEngine.WaitFor(() => Engine.Instance.IsAuth());
                 Ui.Call(form.LoginPanel, "btnQQ_Click", null, EventArgs.Empty);
                 TestEngine.WaitFor(() => form.MainPanel != null);
                 Assert.Equal(1001, Engine.Instance.User.UserID);

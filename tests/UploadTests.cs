@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -15,12 +17,15 @@ namespace Tests
         private static readonly string Photos = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/cloud/files");
 
         [Fact]
-        public void TwoPhotosAreUploadedAsOneEntry()
+        public void PhotosAreUploadedAsOneEntry()
         {
             using (FormMain form = Ui.StartSignedIn())
             using (var dir = new TempFolder())
             {
-                string[] files = new[] { "3101_p1.jpg", "3103_p3.jpg" }.Select(f => Path.Combine(Photos, f)).ToArray();
+                string palette = Path.Combine(dir.Path, "palette.png");
+                using (var indexed = new Bitmap(300, 200, PixelFormat.Format8bppIndexed))
+                    indexed.Save(palette, ImageFormat.Png);
+                string[] files = new[] { "3101_p1.jpg", "3103_p3.jpg" }.Select(f => Path.Combine(Photos, f)).Concat(new[] { palette }).ToArray();
                 string des = "two photos " + Guid.NewGuid();
                 ActivityUploader uploader = Engine.Instance.ActivityUploader;
                 int done = uploader.GetSucceedCount(2001);
@@ -29,6 +34,8 @@ namespace Tests
                     addNew.Show();
                     Assert.False(Ui.Find<Button>(addNew, "btnOK").Enabled);
                     addNew.AddFiles(files);
+                    PhotoGallery gallery = Ui.Find<PhotoGallery>(addNew, "photoGallery");
+                    TestEngine.WaitFor(() => gallery.Controls.OfType<PictureBox>().All(p => p.Image != null));
                     Ui.Find<TextBox>(addNew, "textBoxDes").Text = des;
                     Ui.Click(addNew, "btnOK");
                     Assert.Equal(DialogResult.OK, addNew.DialogResult);
@@ -37,6 +44,7 @@ namespace Tests
                 string state = TestEngine.CloudState();
                 Assert.Contains(des, state);
                 Assert.Contains("\"name\": \"3103_p3.jpg\"", state);
+                Assert.Contains("\"name\": \"palette.png\"", state);
                 Label tip = Ui.Find<Label>(form.MainPanel, "labelTip");
                 TestEngine.WaitFor(() => tip.Text == string.Format(app.Properties.Resources.UploadTip1, done + 1));
             }

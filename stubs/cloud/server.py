@@ -255,7 +255,7 @@ class Handler(http.server.BaseHTTPRequestHandler):
                 "des": v["des"], "downloadUrl": "https://api.%s/app/%s" % (self.cloud_host(), v["file"])}
 
     def report_error(self, params, body, uid):
-        state["errors"].append(json.loads(body))
+        state["errors"].append(dict(json.loads(body), errorInfo=params.get("errorInfo")))
         return {}
 
     def log(self, params, body, uid):
