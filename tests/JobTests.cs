@@ -262,6 +262,12 @@ namespace Tests
             }
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void Fail(ref Message m, string text)
+        {
+            throw new InvalidOperationException(text);
+        }
+
         [Fact]
         public void LogLinesGoToTheMonthsFileAndTheCloud()
         {
@@ -270,7 +276,11 @@ namespace Tests
             engine.Log(MsgType.Information, Engine.GetLogInfo(), text);
             Assert.Contains(text, File.ReadAllText(engine.localLog.getFilePath()));
             TestEngine.WaitFor(() => TestEngine.CloudState().Contains(text));
-            engine.ReportClientError(1, "error " + text);
+            // An error report carries the exception's stack trace, with frames such as WndProc (Message& m).
+            string report = null;
+            Message message = new Message();
+            try { Fail(ref message, "error " + text); } catch (Exception e) { report = e.ToString(); }
+            engine.ReportClientError(1, report);
             TestEngine.WaitFor(() => TestEngine.CloudState().Contains("error " + text));
         }
 

@@ -54,10 +54,9 @@ namespace Tests
                 NoBabyPanel noBaby = Ui.Field<NoBabyPanel>(form.MainPanel, "_noBabyPanel");
                 Assert.True(noBaby.Visible);
 
-                // The banner and the link open the site: the click reaches Process.Start, which
-                // has no browser to run here.
+                // The link opens the site: the click reaches Process.Start, which has no browser to
+                // run here.
                 LinkLabel link = Ui.Find<LinkLabel>(noBaby, "linkLabel1");
-                Assert.IsType<Win32Exception>(Assert.Throws<TargetInvocationException>(() => Ui.Call(Ui.Find<PictureBox>(noBaby, "pictureBoxBanner"), "OnClick", EventArgs.Empty)).InnerException);
                 Assert.IsType<Win32Exception>(Assert.Throws<TargetInvocationException>(() => Ui.Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]))).InnerException);
             }
         }

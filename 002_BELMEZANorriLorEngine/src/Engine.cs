@@ -287,7 +287,8 @@ namespace BELMEZA.NorriLor.Engine
         {
             Dictionary<string, Object> cmdParams = new Dictionary<string, Object>();
             cmdParams.Add("type", type);
-            cmdParams.Add("errorInfo", errorInfo);
+            // Query values are signed URL-decoded, so the text goes in URL-encoded.
+            cmdParams.Add("errorInfo", System.Web.HttpUtility.UrlEncode(errorInfo));
             new CloudCommand().RunPost(Constants.ApiReportClientError, cmdParams, Utils.GetDeviceInfo(), typeof(BTBase.CommonRes), CloudRequestCallback);
         }
         public int CheckUpdate(int versionCode, CloudCommandCallback callback)

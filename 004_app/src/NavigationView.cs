@@ -147,14 +147,14 @@ namespace app
                 if (time_offset >= _duration)
                 {
                     _animating = false;
-                    _currentIndex = _nextIndex;
+                    _currentIndex = _nextIndex % _listImage.Count;
                     _nextIndex = -1;//Reset
                 }
                 else
                 {
                     //需要重新绘制每一个控件
                     int offest = (int)((Width + _margin) * time_offset / _duration);
-                    // Next() wraps the index, so past the last image the first one is shown again.
+                    // Modulo wraps the index while the slide past the last image to the first runs.
                     Image cur = _listImage[_currentIndex % _listImage.Count];
                     Image next = _listImage[_nextIndex % _listImage.Count];
                     Rectangle newImagerect = getDrawRect(offest, cur);
@@ -271,8 +271,9 @@ namespace app
             {
                 return;
             }
-            // Past the last image the index wraps to the first.
-            _nextIndex = (_currentIndex + 1) % _listImage.Count;
+            // The index is not bounded here. It wraps when the slide ends, so past the last image
+            // the first one is shown and counts as the first.
+            _nextIndex = _currentIndex + 1;
             // Start animating
             _animating = true;
             // Get current cTime

@@ -107,7 +107,6 @@ namespace app
             this.pictureBoxBanner.Size = new Size(88, 88);
             this.pictureBoxBanner.TabIndex = 19;
             this.pictureBoxBanner.TabStop = false;
-            this.pictureBoxBanner.Click += new EventHandler(this.pictureBoxBanner_Click);
             // 
             // richTextBox2
             // 
