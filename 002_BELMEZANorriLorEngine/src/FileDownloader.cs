@@ -264,7 +264,7 @@ namespace BELMEZA.NorriLor.Engine
                     request.Abort();
                     request = null;
                 }
-                if (length > 0 && (completedLength >= length) && System.IO.File.Exists(tempFile))
+                if ((length > 0 || completedLength == 0) && (completedLength >= length) && System.IO.File.Exists(tempFile))
                 {
                     try
                     {
